@@ -91,7 +91,8 @@ namespace IntelligentPlanning
         {
             foreach (Cookie cookie in cookieContainer.GetCookies(new Uri(pUrl)))
             {
-                cookieContainer.Add(new Cookie(cookie.Name, cookie.Value, "/", pHost));
+                // 已对整个主机有效的不再复制,免得旧值盖过新收到的值
+                if (cookie.Path != "/") cookieContainer.Add(new Cookie(cookie.Name, cookie.Value, "/", pHost));
             }
         }
 
