@@ -315,7 +315,7 @@ namespace Utility
                 }
                 #endregion
 
-                #region Lottery ETHLHFC || ETHL1FC || ETHL3FC || TRX5F3D
+                #region Lottery ETHLHFC || ETHL1FC || ETHL3FC || ETHL5FC
                 // eth_lottery_log, which has no number suffix, is read only in this group, and
                 // only when last5_num is set.
                 if (message.message.type.Equals("eth_lottery_v2_broadcast") &&
@@ -353,7 +353,7 @@ namespace Utility
 
                     if (message.message.eth_lottery_log05 != null)
                     {
-                        string key = ConfigurationStatus.LotteryType.TRX5F3D.ToString();
+                        string key = ConfigurationStatus.LotteryType.ETHL5FC.ToString();
                         lotteryTypeList.Add(key);
                         AddOrUpdate(key, message.message.eth_lottery_log05.next_periods);
                         periods[key] = message.message.eth_lottery_log05.periods;
@@ -701,8 +701,8 @@ namespace Utility
                     BackgroundWorker backgroundWorker = new BackgroundWorker();
                     backgroundWorker.DoWork += (obj, args) =>
                     {
-                        // Up to 100 checks 500 ms apart, about 50 seconds in all. Only the branch
-                        // where the draw is already known counts an attempt.
+                        // Up to 100 checks 500 ms apart, about 50 seconds in all. The branch where
+                        // the draw is already known and a failed lookup both count an attempt.
                         int maxRetries = 100;
                         int attempt = 0;
                         while (attempt < maxRetries)
@@ -741,6 +741,8 @@ namespace Utility
                             catch (Exception)
                             {
                                 Console.WriteLine("expect 寫入失敗");
+                                attempt++;
+                                Thread.Sleep(500);
                             }
                         }
                     };

@@ -41,7 +41,7 @@ namespace PlatformStandIn
     {
         public static PlatformData Data;
         private static HashSet<string> lotteryIds, betTypes;
-        private static readonly object _lock = new object();
+        public static readonly object Lock = new object();
         private static readonly Random random = new Random();
         private static readonly string day = DateTime.Now.ToString("yyyyMMdd");
         /// <summary>The last drawn period; the feed counts it on.</summary>
@@ -101,7 +101,7 @@ namespace PlatformStandIn
             string answer;
             try
             {
-                lock (_lock) answer = Route(pContext.Request, response, body);
+                lock (Lock) answer = Route(pContext.Request, response, body);
             }
             catch (Exception ex)
             {

@@ -1,5 +1,5 @@
 /*
- * Starts the platform stand-in: mono PlatformStandIn.exe [httpPort=5080]
+ * Starts the platform stand-in: mono PlatformStandIn.exe [httpPort=5080] [feedPort=443] [intervalSeconds=10]
  */
 using System;
 using System.IO;
@@ -13,8 +13,11 @@ namespace PlatformStandIn
         {
             int httpPort = args.Length > 0 ? int.Parse(args[0]) : 5080;
             Platform.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "platform.json"));
+            int feedPort = args.Length > 1 ? int.Parse(args[1]) : 443;
+            int interval = args.Length > 2 ? int.Parse(args[2]) : 10;
             Platform.Start(httpPort);
-            Console.WriteLine($"Platform stand-in: http://dd.platform.test:{httpPort}, next draw {Platform.NextExpect}");
+            Feed.Start(feedPort, interval * 1000);
+            Console.WriteLine($"Platform stand-in: http://dd.platform.test:{httpPort}, feed wss://ws.platform.test:{feedPort} every {interval} s");
             Thread.Sleep(Timeout.Infinite);
         }
     }
