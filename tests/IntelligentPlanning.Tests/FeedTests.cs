@@ -12,16 +12,21 @@ using static IntelligentPlanning.ConfigurationStatus;
 
 namespace IntelligentPlanning.Tests
 {
-    /// <summary>The stand-in program, started as a user starts it, with a feed frame every second.</summary>
-    public sealed class StandInProcess : IDisposable
+    /// <summary>The stand-in program, started as a user starts it, by default with a feed frame every second.</summary>
+    public class StandInProcess : IDisposable
     {
-        public readonly int HttpPort = StandIn.FreePort(), FeedPort = StandIn.FreePort();
+        public readonly int HttpPort = StandIn.FreePort(), FeedPort;
         private readonly Process process;
 
-        public StandInProcess()
+        public StandInProcess() : this(StandIn.FreePort(), 1)
         {
+        }
+
+        protected StandInProcess(int pFeedPort, int pInterval)
+        {
+            FeedPort = pFeedPort;
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PlatformStandIn.exe");
-            process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" {HttpPort} {FeedPort} 1") { UseShellExecute = false });
+            process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" {HttpPort} {FeedPort} {pInterval}") { UseShellExecute = false });
             for (int i = 0; i < 100; i++)
             {
                 try
