@@ -21,7 +21,7 @@ namespace Utility
         /// <returns></returns>
         public static string Encoder(string str)
         {
-            var bytes = System.Text.Encoding.Default.GetBytes(str);
+            var bytes = System.Text.Encoding.UTF8.GetBytes(str);
             var inStream = new MemoryStream(bytes);
 
             using (MemoryStream outStream = new MemoryStream())
