@@ -101,11 +101,11 @@ namespace IntelligentPlanning
         /// </summary>
         public virtual string GetPrize(ConfigurationStatus.LotteryType pType, string playName)
         {
-            double prize = Convert.ToDouble(Prize);
             if (accountFunc.configurationStatus_0.Lottery.Group != ConfigurationStatus.LotteryGroup.GPSSC)
             {
                 return Prize;
             }
+            double prize = Convert.ToDouble(Prize);
             if (playName.Contains("龙虎"))
             {
                 return (prize / 450).ToString();
