@@ -111,13 +111,26 @@ namespace IntelligentPlanning
                 ShowHint("VR登录失败");
                 return;
             }
+            // 下期: the feed's next draw of this lottery, else the platform's draw info
+            string expect;
+            if (WebSocketHelper.TryGetValue(type.ToString(), out var next))
+            {
+                expect = V6Helper.FormatExpect(next);
+            }
+            else
+            {
+                string html = "";
+                HttpHelper.GetResponse(ref html, ptBase.GetIndexCode(type), "GET", string.Empty, ptBase.GetIndexLine(), 10000);
+                expect = CommonMethod.GetMidString(html, "\"SerialNumber\":\"", "\"");
+            }
+            lblExpect.Text = expect;
             lblPrize.Text = "奖金 " + ptBase.GetPrize(type, play);
             var plan = new ConfigurationStatus.SCPlan
             {
                 Type = type,
                 Play = play,
                 Money = Convert.ToDouble(txtMoney.Text),
-                CurrentExpect = ptBase.Expect,
+                CurrentExpect = expect,
                 RXWZ = txtRXWZ.Text.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(t => Convert.ToInt32(t) - 1).ToList()
             };
             plan.Dictionary_0[play] = new Dictionary<string, string> { { "1", txtNumber.Text } };

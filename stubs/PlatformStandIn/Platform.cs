@@ -205,6 +205,8 @@ namespace PlatformStandIn
                     return Json(new { UserId = user.Id, UserReturnPoint = user.Rebate, IsNoDividendDirectAgent = false, LotteryGameID = id });
                 case "/api/Bet/GameInfo" when lotteryIds.Contains(id):
                     return GameInfo();
+                case "/api/Bet/IssueInfo" when lotteryIds.Contains(id):
+                    return Json(new { SerialNumber = NextExpect });
                 case "/api/Bet" when id == "GetBetVerification":
                     uids[user.Id] = NewKey();
                     return Json(new { uid = uids[user.Id] });
@@ -213,7 +215,7 @@ namespace PlatformStandIn
                 case "/Home" when id == "VR" && Data.VRLotteryIds.Contains(pRequest.QueryString["id"]):
                     string ticket = NewKey();
                     grants["vrticket:" + ticket] = user.Id;
-                    return $"<html><head><meta http-equiv=\"refresh\" content=\"0;url={host}/vr/Account/Login?ticket={ticket}\"></head></html>";
+                    return $"<html><head><meta http-equiv=\"refresh\" content=\"0;url=http://vr.{pRequest.Url.Authority.Split(new[] { '.' }, 2)[1]}/vr/Account/Login?ticket={ticket}\"></head></html>";
                 case "/api/ExternalGame" when id == "CreateOrLogin":
                     var input = JObject.Parse(pBody);
                     if (!Data.CgGames.ContainsKey((string)input["gameCode"] ?? "") || (string)input["gameType"] != "68") return Json(new { Success = false, LoginUrl = "" });
@@ -276,7 +278,7 @@ namespace PlatformStandIn
                 var discount = Data.Discounts.TryGetValue(t, out var d) ? d : Data.Discount;
                 return new { State = true, Awards = new Dictionary<string, object> { { t, new { PrizeDiscount = discount[0], PrizeDiscount2 = discount[1] } } } };
             });
-            return Json(new { FloorOdds = Data.FloorOdds, BetTypeInfos = infos });
+            return Json(new { FloorOdds = Data.FloorOdds, BetTypeInfos = infos, SerialNumber = NextExpect });
         }
 
         private static string VR(HttpListenerRequest pRequest, HttpListenerResponse pResponse, string pPath, string pBody)

@@ -97,10 +97,11 @@ namespace IntelligentPlanning.Tests
             {
                 try
                 {
-                    var saved = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(file));
+                    // the feed rewrites the file on each frame, so it may be read empty or half written
+                    var saved = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(file)) ?? new Dictionary<string, string>();
                     return new[] { "TRXHF3D", "TWSSC", "ETHL5FC", "BAPK10", "V6HASH5FC" }.All(saved.ContainsKey);
                 }
-                catch (IOException)
+                catch (Exception ex) when (ex is IOException || ex is JsonException)
                 {
                     return false;
                 }

@@ -22,18 +22,24 @@ namespace IntelligentPlanning.Tests
             standIn = pStandIn;
         }
 
+        private Control Find(string pName) => FrmMain.Instance.Controls[pName];
+
+        /// <summary>Opens the window and logs in on the chosen lottery through its fields.</summary>
+        private void LogIn(string pID, string pLottery)
+        {
+            WebSocketHelper.ws?.Close();
+            new FrmMain().Show();
+            Find("txtLine").Text = $"http://dd.platform.test:{standIn.HttpPort}";
+            Find("txtID").Text = pID;
+            Find("txtPW").Text = "pass123";
+            ((ComboBox)Find("cboLottery")).SelectedItem = pLottery;
+            ((Button)Find("btnLogin")).PerformClick();
+        }
+
         [Fact]
         public void LoginAndBetThroughTheWindow()
         {
-            WebSocketHelper.ws?.Close();
-            var form = new FrmMain();
-            form.Show();
-            Control Find(string pName) => form.Controls[pName];
-            Find("txtLine").Text = $"http://dd.platform.test:{standIn.HttpPort}";
-            Find("txtID").Text = "player1";
-            Find("txtPW").Text = "pass123";
-            ((ComboBox)Find("cboLottery")).SelectedItem = "以太坊1分彩";
-            ((Button)Find("btnLogin")).PerformClick();
+            LogIn("player1", "以太坊1分彩");
             Assert.Equal("登录成功", Find("lblHint").Text);
             Assert.Equal("1000", Find("lblBalance").Text);
 
@@ -51,7 +57,20 @@ namespace IntelligentPlanning.Tests
             Assert.Equal("投注成功", Find("lblHint").Text);
             Assert.Equal("994", Find("lblBalance").Text);
             Assert.Equal("奖金 19.6", Find("lblPrize").Text);
-            form.Close();
+            FrmMain.Instance.Close();
+        }
+
+        [Fact]
+        public void BetOnALotteryTheFeedDoesNotCarry()
+        {
+            LogIn("player2", "VR6.5分彩");
+            Find("txtPlay").Text = "龙虎万千";
+            Find("txtNumber").Text = "龙";
+            ((Button)Find("btnBets")).PerformClick();
+            Assert.Equal("投注成功", Find("lblHint").Text);
+            Assert.Equal("998", Find("lblBalance").Text);
+            Assert.Matches("^\\d{12}$", Find("lblExpect").Text);
+            FrmMain.Instance.Close();
         }
     }
 }

@@ -127,7 +127,7 @@ namespace IntelligentPlanning.Tests
             double before = StandIn.Balance();
             Assert.True(pt.VRWebLoginMain(LotteryType.A65FC));
             Assert.True(pt.IsLoginVR);
-            Assert.Equal($"{StandIn.Line}/vr/v/api/Bet/Confirm", pt.GetBetsLine(LotteryType.A65FC));
+            Assert.Equal($"{StandIn.Line.Replace("dd.", "vr.")}/vr/v/api/Bet/Confirm", pt.GetBetsLine(LotteryType.A65FC));
             string hint = "";
             Assert.True(pt.BetsMain(StandIn.Plan(LotteryType.A65FC, "龙虎万千", "龙"), ref hint), hint);
             Assert.Equal(before - 2, StandIn.Balance());
