@@ -8,7 +8,8 @@ namespace IntelligentPlanning.Tests
 {
     public class DdylRulesTests
     {
-        private static PTBase Join(LotteryType pType)
+        /// <summary>Creates the program's platform adapter with the lottery chosen, as FrmMain does.</summary>
+        internal static PTBase Join(LotteryType pType)
         {
             FrmMain.CreatePT();
             FrmMain.configurationStatus.Lottery = GetLottery(pType);

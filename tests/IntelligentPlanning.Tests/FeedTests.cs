@@ -64,9 +64,7 @@ namespace IntelligentPlanning.Tests
 
         private PTBase Start(LotteryType pType, string pToken = null)
         {
-            var pt = StandIn.Join(pType, $"http://dd.platform.test:{standIn.HttpPort}");
-            string hint = "";
-            Assert.True(pt.WebLoginMain("player1", "pass123", ref hint), hint);
+            var pt = StandIn.Login(pType, pLine: $"http://dd.platform.test:{standIn.HttpPort}");
             if (pToken != null) HttpHelper.BetsTokenValue = "Bearer " + pToken;
             Assert.False(WebSocketHelper.IsConnected());
             WebSocketHelper.Start($"dd.platform.test:{standIn.FeedPort}");

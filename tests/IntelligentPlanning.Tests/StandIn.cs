@@ -34,15 +34,14 @@ namespace IntelligentPlanning.Tests
 
         public static DDYL Join(LotteryType pType, string pLine = null)
         {
-            FrmMain.CreatePT();
-            FrmMain.configurationStatus.Lottery = GetLottery(pType);
-            FrmMain.ptBase.PTLine = pLine ?? Line;
-            return (DDYL)FrmMain.ptBase;
+            var pt = (DDYL)DdylRulesTests.Join(pType);
+            pt.PTLine = pLine ?? Line;
+            return pt;
         }
 
-        public static DDYL Login(LotteryType pType, string pID = "player1")
+        public static DDYL Login(LotteryType pType, string pID = "player1", string pLine = null)
         {
-            var pt = Join(pType);
+            var pt = Join(pType, pLine);
             string hint = "";
             pt.accountFunc.scaccountData_0.ID = pID;
             pt.accountFunc.scaccountData_0.PW = "pass123";
