@@ -44,9 +44,8 @@ namespace Utility
         /// </summary>
         private static Dictionary<string, string> expectDic = new Dictionary<string, string>();
         /// <summary>
-        /// The one lock for expectDic, taken by AddOrUpdate and TryGetValue so that the message
-        /// handler and other callers never change or read the map at the same time through these
-        /// methods.
+        /// The one lock for expectDic, taken by AddOrUpdate, TryGetValue and the v6.txt save so that
+        /// the message handler and other callers never change or read the map at the same time.
         /// </summary>
         private static readonly object _lock = new object();
 
@@ -636,11 +635,11 @@ namespace Utility
                 
                 #region Lottery V6HASHHFC || V6TRXHFC || V6TRXFFC || V6TRX3FC || V6TRX5FC
                 // This group checks no message type, so any frame that passed the earlier
-                // "lottery" filter and carries these log objects reaches it. The 033, 103, 303 and
-                // 503 objects are also read by the lottery_v2_broadcast groups, so one frame can
-                // fill those keys and these V6 keys together. Every code here comes from last5_num
-                // with commas removed.
-                if (message.message.lottery_log05 != null)
+                // "lottery" filter and carries last5_num and these log objects reaches it. The 033,
+                // 103, 303 and 503 objects are also read by the lottery_v2_broadcast groups, so one
+                // frame can fill those keys and these V6 keys together. Every code here comes from
+                // last5_num with commas removed.
+                if (message.message.last5_num != null && message.message.lottery_log05 != null)
                 {
                     string key = ConfigurationStatus.LotteryType.V6HASHHFC.ToString();
                     lotteryTypeList.Add(key);
@@ -650,7 +649,7 @@ namespace Utility
                     codeDoc[key] = message.message.last5_num.Replace(",", string.Empty);
                 }
 
-                if (message.message.lottery_log033 != null)
+                if (message.message.last5_num != null && message.message.lottery_log033 != null)
                 {
                     string key = ConfigurationStatus.LotteryType.V6TRXHFC.ToString();
                     lotteryTypeList.Add(key);
@@ -660,7 +659,7 @@ namespace Utility
                     codeDoc[key] = message.message.last5_num.Replace(",", string.Empty);
                 }
 
-                if (message.message.lottery_log103 != null)
+                if (message.message.last5_num != null && message.message.lottery_log103 != null)
                 {
                     string key = ConfigurationStatus.LotteryType.V6TRXFFC.ToString();
                     lotteryTypeList.Add(key);
@@ -670,7 +669,7 @@ namespace Utility
                     codeDoc[key] = message.message.last5_num.Replace(",", string.Empty);
                 }
 
-                if (message.message.lottery_log303 != null)
+                if (message.message.last5_num != null && message.message.lottery_log303 != null)
                 {
                     string key = ConfigurationStatus.LotteryType.V6TRX3FC.ToString();
                     lotteryTypeList.Add(key);
@@ -680,7 +679,7 @@ namespace Utility
                     codeDoc[key] = message.message.last5_num.Replace(",", string.Empty);
                 }
 
-                if (message.message.lottery_log503 != null)
+                if (message.message.last5_num != null && message.message.lottery_log503 != null)
                 {
                     string key = ConfigurationStatus.LotteryType.V6TRX5FC.ToString();
                     lotteryTypeList.Add(key);
@@ -764,8 +763,11 @@ namespace Utility
                         {
                             // Each write replaces the whole file with the current contents of
                             // expectDic, so the file always reflects the latest frame that was
-                            // saved.
-                            CommFunc.WriteAllText("v6.txt", JsonConvert.SerializeObject(expectDic));
+                            // saved. The lock keeps the next frame's AddOrUpdate out while it is read.
+                            lock (_lock)
+                            {
+                                CommFunc.WriteAllText("v6.txt", JsonConvert.SerializeObject(expectDic));
+                            }
                             return;
                         }
                         catch (Exception)

@@ -2,7 +2,7 @@
  * Compresses text with LZMA and carries the result as an uppercase hex string. Encoder writes the
  * coder properties, the input length as 8 bytes and then the compressed data, and hex-encodes all
  * of it. Decoder reads that same layout back. Both methods share one static encoder and one static
- * decoder.
+ * decoder, each used by one call at a time.
  */
 using System;
 using System.IO;
@@ -32,7 +32,10 @@ namespace Utility
                 // property bytes, the header is 13 bytes, or 26 hex characters.
                 outStream.Write(BitConverter.GetBytes(inStream.Length), 0, 8); //写入长度
 
-                _encoder.Code(inStream, outStream, inStream.Length, -1, null);
+                lock (_encoder)
+                {
+                    _encoder.Code(inStream, outStream, inStream.Length, -1, null);
+                }
 
                 //压缩字符串
                 str = byteToHexStr(outStream.ToArray());
@@ -52,24 +55,27 @@ namespace Utility
             // throws before anything is decoded.
             if (cimputStr.Read(properties, 0, 5) != 5)
                 throw (new Exception("input .lzma is too short"));
-            _decoder.SetDecoderProperties(properties);
-            // 得到原数据的长度
-            long outSize = 0;
-            for (int i = 0; i < 8; i++)
+            lock (_decoder)
             {
-                int v = cimputStr.ReadByte();
-                if (v < 0)
-                    throw (new Exception("Can't Read 1"));
-                // Byte i is shifted left by 8*i, so bytes 03 00 00 00 00 00 00 00 give an output
-                // size of 3.
-                outSize |= ((long)(byte)v) << (8 * i);
+                _decoder.SetDecoderProperties(properties);
+                // 得到原数据的长度
+                long outSize = 0;
+                for (int i = 0; i < 8; i++)
+                {
+                    int v = cimputStr.ReadByte();
+                    if (v < 0)
+                        throw (new Exception("Can't Read 1"));
+                    // Byte i is shifted left by 8*i, so bytes 03 00 00 00 00 00 00 00 give an output
+                    // size of 3.
+                    outSize |= ((long)(byte)v) << (8 * i);
+                }
+
+                // Everything after the 13-byte header is treated as compressed data.
+                long compressedSize = cimputStr.Length - cimputStr.Position;
+
+                // 解压缩
+                _decoder.Code(cimputStr, dsstr, compressedSize, outSize, null);
             }
-
-            // Everything after the 13-byte header is treated as compressed data.
-            long compressedSize = cimputStr.Length - cimputStr.Position;
-
-            // 解压缩
-            _decoder.Code(cimputStr, dsstr, compressedSize, outSize, null);
             str = System.Text.Encoding.UTF8.GetString(dsstr.ToArray());
             dsstr.Close();
   

@@ -1,7 +1,7 @@
 /*
  * Stand-in for the platform's results feed: a TLS websocket server that refuses a token the
  * platform stand-in did not issue and, at every interval, draws numbers at random, counts the period
- * on and broadcasts one frame of each type WebSocketHelper reads.
+ * on and broadcasts the frames of each type WebSocketHelper reads.
  */
 using System;
 using System.IO;
@@ -62,10 +62,13 @@ namespace PlatformStandIn
                 next = Platform.PeriodName(Platform.Period + 1);
                 log = new { periods, next_periods = next };
             }
+            // the TRON draws come one frame for each kind of numbers, each with the logs of its games
+            Send(new { type = "lottery_v2_broadcast", last_k3_num = Numbers(3, 1, 6, false), lottery_log033 = log, lottery_log103 = log, lottery_log303 = log, lottery_log503 = log });
+            Send(new { type = "lottery_v2_broadcast", last_pk10_num = Numbers(10, 1, 10, true, "00"), lottery_log033 = log });
+            Send(new { type = "lottery_v2_broadcast", last11_5_num = Numbers(5, 1, 11, true, "00"), lottery_log103 = log, lottery_log303 = log, lottery_log503 = log });
             Send(new
             {
-                type = "lottery_v2_broadcast", last_k3_num = Numbers(3, 1, 6, false), last_pk10_num = Numbers(10, 1, 10, true, "00"),
-                last11_5_num = Numbers(5, 1, 11, true, "00"), last5_num = Numbers(5, 0, 9, false),
+                type = "lottery_v2_broadcast", last5_num = Numbers(5, 0, 9, false),
                 lottery_log05 = log, lottery_log033 = log, lottery_log103 = log, lottery_log303 = log, lottery_log503 = log
             });
             Send(new { type = "tw_lottery_v2_broadcast", last_tw5_num = Numbers(5, 0, 9, false), tw_lottery_log = log });

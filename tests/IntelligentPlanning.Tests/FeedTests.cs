@@ -77,17 +77,19 @@ namespace IntelligentPlanning.Tests
             return pCondition();
         }
 
-        [Fact]
-        public void SelectedGameDrawReachesOpenDatas()
+        [Theory]
+        [InlineData(LotteryType.ETHL5FC, "^\\d{5}$")]
+        [InlineData(LotteryType.TRXHF3D, "^[1-6]{3}$")]
+        public void SelectedGameDrawReachesOpenDatas(LotteryType pType, string pCode)
         {
-            var pt = Start(LotteryType.ETHL5FC);
+            var pt = Start(pType);
             Assert.True(WebSocketHelper.IsConnected());
             Assert.True(WaitFor(() => FrmMain.openDatas.Count > 0));
             OpenData draw = FrmMain.openDatas[0];
-            Assert.Matches("^\\d{5}$", draw.Code);
+            Assert.Matches(pCode, draw.Code);
             Assert.Equal((long.Parse(draw.Expect) + 1).ToString(), pt.Expect);
             Assert.Equal(pt.Expect, CommFunc.NextExpect);
-            Assert.True(WebSocketHelper.TryGetValue("ETHL5FC", out string next));
+            Assert.True(WebSocketHelper.TryGetValue(pType.ToString(), out string next));
             Assert.Matches("^\\d{8}-\\d{4}$", next);
 
             string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "v6.txt");
