@@ -238,7 +238,7 @@ namespace IntelligentPlanning
                             rebate -= this.IsNoDividendDirectAgent ? awardInfo.PrizeDiscount2 : awardInfo.PrizeDiscount;
                         }
                     }
-                    catch (Exception) { }
+                    catch (Exception) { throw; }
 
                     this.Prize = (Convert.ToDouble(floorOdds) + rebate * 2 * 10).ToString();
 
@@ -247,9 +247,15 @@ namespace IntelligentPlanning
                         this.Prize = (Convert.ToDouble(this.Prize) - 2).ToString();
                     }
                 }
+                else
+                {
+                    return string.Empty;
+                }
             }
-            catch
+            catch (Exception ex)
             {
+                WebLogAgent.Error("获取奖金失败:" + ex.Message);
+                return string.Empty;
             }
 
             if (GetMixPrize(pType, playName, Prize, floorOdds, out string mixPrize, bonusInfo))
@@ -342,9 +348,11 @@ namespace IntelligentPlanning
                     
                     if (!string.IsNullOrEmpty(prize))
                     {
+                        var playPrize = prize;
                         foreach (var key in dic.Keys)
                         {
                             var prizeMix =string.Empty;
+                            prize = playPrize;
                             if (bonusInfo.TryGetValue(dic[key], out var value))
                             {
                                 prize = (newPrize - (this.IsNoDividendDirectAgent ? value.PrizeDiscount2 : value.PrizeDiscount)*2*10).ToString();
@@ -581,12 +589,11 @@ namespace IntelligentPlanning
                 string html = "";
                 var key = GetKey(url, Key);
                 var authCode = CommonMethod.MD5($"{pID.ToLower()}{pW}{key}");
-                var formData = $"(\"LoginId\":\"{pID}\",\"Password\":\"{pW}\",\"AuthCode\":\"" + authCode + "\")";
-                formData = ReplacePostdataChar(formData);
+                var formData = JsonConvert.SerializeObject(new { LoginId = pID, Password = pW, AuthCode = authCode });
 
                 HttpHelper.GetResponse1(ref html, url, "POST", formData, refererUrl, 10000,pID:pID);
                 var loginResult = JsonConvert.DeserializeObject<DdLoginResult>(html);
-                if (loginResult == null || string.IsNullOrEmpty(html))
+                if (loginResult == null || !html.Contains("\"Result\""))
                 {
                     pHint = "平台无回应,请稍后再试";
                     return false;

@@ -1,7 +1,7 @@
 /*
  * The base of every platform adapter: what the main window and the results feed call, the state an
  * adapter keeps (line, draw, prize, VR login), and the shared rules (VR lotteries, login again,
- * post data, the prize of one bet of a play).
+ * the prize of one bet of a play).
  */
 using System;
 using System.Collections.Generic;
@@ -88,12 +88,6 @@ namespace IntelligentPlanning
             string hint = "";
             LogFunction.WriteLog("重新登录:" + pHtml);
             return WebLoginMain(accountFunc.scaccountData_0.ID, accountFunc.scaccountData_0.PW, ref hint);
-        }
-
-        /// <summary>把()换回{}</summary>
-        public string ReplacePostdataChar(string pData)
-        {
-            return pData.Replace("(", "{").Replace(")", "}");
         }
 
         /// <summary>

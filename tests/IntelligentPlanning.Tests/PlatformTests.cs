@@ -81,6 +81,12 @@ namespace IntelligentPlanning.Tests
             try
             {
                 Assert.Equal("650:325", pt.GetPrize(LotteryType.ETHL1FC, "前三混合组选"));
+                // a prize the platform did not answer is not cached: the next one is the platform's
+                string line = pt.PTLine;
+                pt.PTLine = $"http://dd.platform.test:{StandIn.FreePort()}";
+                Assert.Equal("", pt.GetPrize(LotteryType.ETHL1FC, "定位胆万位"));
+                pt.PTLine = line;
+                Assert.Equal("19", pt.GetPrize(LotteryType.ETHL1FC, "定位胆万位"));
             }
             finally
             {
