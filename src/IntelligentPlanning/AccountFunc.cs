@@ -10,18 +10,18 @@ namespace IntelligentPlanning
 {
     public class AccountFunc
     {
-        public ConfigurationStatus configurationStatus_0;
-        public ConfigurationStatus.SCAccountData scaccountData_0;
-        public PTBase ptbase_0;
+        public ConfigurationStatus configurationStatus;
+        public ConfigurationStatus.SCAccountData scAccountData;
+        public PTBase ptBase;
         /// <summary>需要谷歌验证码登录的软件标识</summary>
         public List<string> PTList_NeedGoogleAuth = (ConfigurationManager.AppSettings["NeedGoogleAuth"] ?? "").Split(',').ToList();
         /// <summary>请求超时(毫秒)</summary>
-        public int int_5 = 10000;
+        public int requestTimeout = 10000;
         /// <summary>投注请求超时(毫秒)</summary>
-        public int int_7 = 15000;
+        public int betsTimeout = 15000;
 
         /// <summary>位置名称对应的序号</summary>
-        public Dictionary<string, int> getDictionary_1()
+        public Dictionary<string, int> GetPositionDictionary()
         {
             return new Dictionary<string, int> { { "万", 0 }, { "千", 1 }, { "百", 2 }, { "十", 3 }, { "个", 4 } };
         }

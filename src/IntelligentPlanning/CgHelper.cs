@@ -53,7 +53,7 @@ namespace IntelligentPlanning
             foreach (var plan in planList.Where(t => !t.IsMNBets))
             {
                 issue = plan.CurrentExpect;
-                foreach (var numbers in plan.Dictionary_0.Values)
+                foreach (var numbers in plan.PlayNumberDic.Values)
                 {
                     foreach (var numberKey in numbers.Keys.Where(t => !plan.DataStop(t)))
                     {

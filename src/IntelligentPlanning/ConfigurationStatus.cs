@@ -78,7 +78,7 @@ namespace IntelligentPlanning
             /// <summary>模拟投注,不发送</summary>
             public bool IsMNBets;
             /// <summary>玩法 → (号码键 → 号码,位置用逗号分隔)</summary>
-            public Dictionary<string, Dictionary<string, string>> Dictionary_0 = new Dictionary<string, Dictionary<string, string>>();
+            public Dictionary<string, Dictionary<string, string>> PlayNumberDic = new Dictionary<string, Dictionary<string, string>>();
             /// <summary>已停止的号码键</summary>
             public List<string> StopList = new List<string>();
             /// <summary>号码键 → 倍数</summary>

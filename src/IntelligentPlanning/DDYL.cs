@@ -26,7 +26,7 @@ namespace IntelligentPlanning
             {20,"错误的授权码"},
         };
         
-        protected virtual string Key => accountFunc.scaccountData_0.Configuration.EncryptKey;
+        protected virtual string Key => accountFunc.scAccountData.Configuration.EncryptKey;
 
         DateTime ExpireTime { get; set; }
         public override string GetLoginLine()
@@ -125,7 +125,7 @@ namespace IntelligentPlanning
         public override string GetReturnString(string pResponseText)
         {
             var message = "";
-            if (pResponseText.Contains("{") && accountFunc.configurationStatus_0.Lottery.Group == ConfigurationStatus.LotteryGroup.UpDown)
+            if (pResponseText.Contains("{") && accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.UpDown)
             {
                 return DoBase64.DoDecodeBase64String(CommonMethod.GetMidString(pResponseText, "\"message\":\"", "\""));
             }
@@ -152,17 +152,17 @@ namespace IntelligentPlanning
 
         public override string GetPrize(ConfigurationStatus.LotteryType pType, string playName)
         {
-            if (accountFunc.configurationStatus_0.Lottery.Group == ConfigurationStatus.LotteryGroup.UpDown)
+            if (accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.UpDown)
             {
                 this.Prize = CgHelper.GetCgPrize(this.GetBetsLotteryID(pType));
                 return this.Prize;
             }
-            var key = $"{accountFunc.scaccountData_0.PTID}_{pType}_{playName}";
+            var key = $"{accountFunc.scAccountData.PTID}_{pType}_{playName}";
             Dictionary<string, Award> bonusInfo = new Dictionary<string, Award>();
             string floorOdds = string.Empty;
             try
             {
-                if (accountFunc.configurationStatus_0.Lottery.Group == ConfigurationStatus.LotteryGroup.UpDown == false)
+                if (accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.UpDown == false)
                 {
                     if (this.PrizeStorage.TryGetValue(key, out string price))
                     {
@@ -189,14 +189,14 @@ namespace IntelligentPlanning
                     double rebate = Convert.ToDouble(Rebate);
                     floorOdds =  "1800";
                     
-                    if (accountFunc.scaccountData_0.Configuration.BasePrize != "")
+                    if (accountFunc.scAccountData.Configuration.BasePrize != "")
                     {
-                        floorOdds = accountFunc.scaccountData_0.Configuration.BasePrize;
+                        floorOdds = accountFunc.scAccountData.Configuration.BasePrize;
                     }
 
-                    if (accountFunc.scaccountData_0.Configuration.MaxRebateDic.ContainsKey(accountFunc.ptbase_0.PTID))
+                    if (accountFunc.scAccountData.Configuration.MaxRebateDic.ContainsKey(accountFunc.ptBase.PTID))
                     {
-                        floorOdds = accountFunc.scaccountData_0.Configuration.MaxRebateDic[accountFunc.ptbase_0.PTID];
+                        floorOdds = accountFunc.scAccountData.Configuration.MaxRebateDic[accountFunc.ptBase.PTID];
                     }
 
                     string lt = GetBetsLotteryID(pType);
@@ -275,7 +275,7 @@ namespace IntelligentPlanning
         private bool GetMixPrize(ConfigurationStatus.LotteryType pType, string playName, string prize, string floorOdds, out string mixPrize, Dictionary<string, Award> bonusInfo = null)
         {
             mixPrize = string.Empty;
-            if (accountFunc.configurationStatus_0.Lottery.Group == ConfigurationStatus.LotteryGroup.GPSSC)
+            if (accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.GPSSC)
             {
                 if (playName.Contains("龙虎")&&!playName.Contains("新"))
                 {
@@ -469,7 +469,7 @@ namespace IntelligentPlanning
                     return true;
                 }
             }
-            else if (accountFunc.configurationStatus_0.Lottery.Group == ConfigurationStatus.LotteryGroup.GP3D)
+            else if (accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.GP3D)
             {
                 string prizeBase = base.GetPrize(pType, playName);
                 if (playName.Contains("和值"))
@@ -500,7 +500,7 @@ namespace IntelligentPlanning
                 var formdata = "";
                 HttpHelper.GetResponse(ref html, url, "POST", formdata, refer, 10000);
                 string balance = html;
-                accountFunc.scaccountData_0.BankBalance = Convert.ToDouble(balance);
+                accountFunc.scAccountData.BankBalance = Convert.ToDouble(balance);
             }
             catch
             {
@@ -516,12 +516,12 @@ namespace IntelligentPlanning
             if (!InputWeb(pID, pW, ref pHint))
                 return false;
 
-            if (accountFunc.configurationStatus_0.Lottery.Name.Contains("涨跌"))
+            if (accountFunc.configurationStatus.Lottery.Name.Contains("涨跌"))
             {
                 string html = string.Empty;
                 DdCgLoginRequest cgLoginRequest = new DdCgLoginRequest
                 {
-                    gameCode = GetCgGameId(accountFunc.configurationStatus_0.Lottery.Type),
+                    gameCode = GetCgGameId(accountFunc.configurationStatus.Lottery.Type),
                     gameType = "68"
                 };
                 HttpHelper.GetResponse1(ref html, GetLine() + "/api/ExternalGame/CreateOrLogin", "POST", JsonConvert.SerializeObject(cgLoginRequest), GetLine(), 10000);
@@ -759,7 +759,7 @@ namespace IntelligentPlanning
 
             string url = $"{GetLine()}/Home/VR?id={this.GetBetsLotteryID(pType)}";
             string html = "";
-            HttpHelper.GetResponse(ref html, url, "GET", string.Empty, refer, accountFunc.int_5);
+            HttpHelper.GetResponse(ref html, url, "GET", string.Empty, refer, accountFunc.requestTimeout);
             if (html.Contains("url="))
             {
                 pVRData = CommonMethod.GetMidString(html, "url=", "\"");
@@ -774,15 +774,15 @@ namespace IntelligentPlanning
             string refer = "";
 
             string html = "";
-            HttpHelper.GetResponse(ref html, pVRData, "GET", string.Empty, refer, accountFunc.int_5);
+            HttpHelper.GetResponse(ref html, pVRData, "GET", string.Empty, refer, accountFunc.requestTimeout);
             return html.Contains("VR GAMING");
         }
 
         public override bool BetsMain(List<ConfigurationStatus.SCPlan> planList, ref string pHint)
         {
-            if (accountFunc.configurationStatus_0.Lottery.Group == ConfigurationStatus.LotteryGroup.UpDown)
+            if (accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.UpDown)
             {
-                return CgHelper.Bet(GetBetsLotteryID(accountFunc.configurationStatus_0.Lottery.Type), Prize, planList, ref pHint);
+                return CgHelper.Bet(GetBetsLotteryID(accountFunc.configurationStatus.Lottery.Type), Prize, planList, ref pHint);
             }
             var formData1 = new List<object>();
             try
@@ -796,7 +796,7 @@ namespace IntelligentPlanning
                 foreach (var plan in planList)
                 {
                     if (plan.IsMNBets) continue;
-                    var plays = plan.Dictionary_0;
+                    var plays = plan.PlayNumberDic;
                     foreach (var playKey in plays.Keys)
                     {
                         var numbers = plays[playKey];
@@ -806,7 +806,7 @@ namespace IntelligentPlanning
                             {
                                 var numberList = plan.GetPTNumberList(numbers[numberKey]);
                                 var rx = GetRXWZString(plan.RXWZ);
-                                if (accountFunc.configurationStatus_0.Lottery.Group == ConfigurationStatus.LotteryGroup.GP3D)
+                                if (accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.GP3D)
                                 {
                                     rx = "3,4,5";
                                 }
@@ -839,7 +839,7 @@ namespace IntelligentPlanning
                 }
 
 
-                HttpHelper.GetResponse1(ref html, VerPTLine(), "POST", "", GetLotteryLine(rebateType, true), accountFunc.int_5);
+                HttpHelper.GetResponse1(ref html, VerPTLine(), "POST", "", GetLotteryLine(rebateType, true), accountFunc.requestTimeout);
 
                 var AppUserId = CommonMethod.GetMidString(html, "uid\":\"", "\"");
 
@@ -854,13 +854,13 @@ namespace IntelligentPlanning
                     Bets = formData1
                 };
 
-                HttpHelper.GetResponse1(ref html, betsUrl, "POST", JsonConvert.SerializeObject(betData), betsUrl, accountFunc.int_7, "UTF-8", true, "", true); 
+                HttpHelper.GetResponse1(ref html, betsUrl, "POST", JsonConvert.SerializeObject(betData), betsUrl, accountFunc.betsTimeout, "UTF-8", true, "", true); 
 
                 var flag = CheckReturn(html, true);
                 pHint = GetReturn(html);
                 if (!flag && CheckBreakConnect(html))
                 {
-                    accountFunc.ptbase_0.bool_0 = true;
+                    accountFunc.ptBase.IsBreakConnect = true;
                 }
 
                 return flag;
@@ -884,7 +884,7 @@ namespace IntelligentPlanning
         {
             string numberList = "";
             //时时彩
-            if (accountFunc.configurationStatus_0.Lottery.Group == ConfigurationStatus.LotteryGroup.GPSSC)
+            if (accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.GPSSC)
             {
                 if (CommonMethod.IsContainRangeOrSingle(playName))
                 {
@@ -935,7 +935,7 @@ namespace IntelligentPlanning
                                     }
                                     else
                                     {
-                                        var config = accountFunc.getDictionary_1()[playName[3].ToString()];
+                                        var config = accountFunc.GetPositionDictionary()[playName[3].ToString()];
                                         List<string> list2 = new List<string>();
                                         for (int i = 0; i < 5; i++)
                                         {
@@ -957,7 +957,7 @@ namespace IntelligentPlanning
                 }
             }
             //11选5
-            else if (accountFunc.configurationStatus_0.Lottery.Group == ConfigurationStatus.LotteryGroup.GP11X5)
+            else if (accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.GP11X5)
             {
                 if (CommonMethod.IsRXWZType(playName))
                 {
@@ -969,7 +969,7 @@ namespace IntelligentPlanning
                 }
             }
             //PK10
-            else if (accountFunc.configurationStatus_0.Lottery.Group == ConfigurationStatus.LotteryGroup.GPPK10)
+            else if (accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.GPPK10)
             {
                 if (CommonMethod.IsRXWZType(playName))
                 {
@@ -1008,7 +1008,7 @@ namespace IntelligentPlanning
                 }
             }
             //PK6
-            else if (accountFunc.configurationStatus_0.Lottery.Group == ConfigurationStatus.LotteryGroup.PK6)
+            else if (accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.PK6)
             {
                 if (CommonMethod.IsRXWZType(playName))
                 {
@@ -1075,7 +1075,7 @@ namespace IntelligentPlanning
                 }
             }
             //3D
-            else if (accountFunc.configurationStatus_0.Lottery.Group == ConfigurationStatus.LotteryGroup.GP3D)
+            else if (accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.GP3D)
             {
                 if (playName.Contains("三不同号") || playName.Contains("二不同号") || playName.Contains("二同号单选"))
                 {
@@ -1122,7 +1122,7 @@ namespace IntelligentPlanning
             string PLID = "";
             //玩法ID
             //时时彩
-            if (accountFunc.configurationStatus_0.Lottery.Group == ConfigurationStatus.LotteryGroup.GPSSC)
+            if (accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.GPSSC)
             {
                 switch (playName)
                 {
@@ -1462,7 +1462,7 @@ namespace IntelligentPlanning
                 }
             }
             //11选5
-            else if (accountFunc.configurationStatus_0.Lottery.Group == ConfigurationStatus.LotteryGroup.GP11X5)
+            else if (accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.GP11X5)
             {
                 switch (playName)
                 {
@@ -1505,7 +1505,7 @@ namespace IntelligentPlanning
                 }
             }
             //PK10
-            else if (accountFunc.configurationStatus_0.Lottery.Group == ConfigurationStatus.LotteryGroup.GPPK10)
+            else if (accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.GPPK10)
             {
                 switch (playName)
                 {
@@ -1552,12 +1552,12 @@ namespace IntelligentPlanning
                         break;
                 }
             }
-            else if (accountFunc.configurationStatus_0.Lottery.Group == ConfigurationStatus.LotteryGroup.UpDown)
+            else if (accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.UpDown)
             {
                 PLID = "1";
             }
             //PK6
-            else if (accountFunc.configurationStatus_0.Lottery.Group == ConfigurationStatus.LotteryGroup.PK6)
+            else if (accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.PK6)
             {
                 if (playName.Contains("定位胆"))
                 {
@@ -1606,7 +1606,7 @@ namespace IntelligentPlanning
             }
 
             //3D
-            else if (accountFunc.configurationStatus_0.Lottery.Group == ConfigurationStatus.LotteryGroup.GP3D)
+            else if (accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.GP3D)
             {
                 switch (playName)
                 {
@@ -1652,7 +1652,7 @@ namespace IntelligentPlanning
         {
             // 从彩种配置中获取真实ID
             var lotteryID = string.Empty;
-            if (this.accountFunc.scaccountData_0.Configuration.LotteryPlatformMapping.TryGetValue(pType.ToString(), out lotteryID))
+            if (this.accountFunc.scAccountData.Configuration.LotteryPlatformMapping.TryGetValue(pType.ToString(), out lotteryID))
             {
                 return lotteryID;
             }

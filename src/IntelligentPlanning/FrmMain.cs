@@ -81,15 +81,15 @@ namespace IntelligentPlanning
 
         private void ShowBalance()
         {
-            ptBase.GetAccountsMem(configurationStatus.Lottery.Type, ptBase.accountFunc.scaccountData_0);
-            lblBalance.Text = ptBase.accountFunc.scaccountData_0.BankBalance.ToString();
+            ptBase.GetAccountsMem(configurationStatus.Lottery.Type, ptBase.accountFunc.scAccountData);
+            lblBalance.Text = ptBase.accountFunc.scAccountData.BankBalance.ToString();
         }
 
         private void Login()
         {
             ptBase.PTLine = txtLine.Text.TrimEnd('/');
-            ptBase.accountFunc.scaccountData_0.ID = txtID.Text;
-            ptBase.accountFunc.scaccountData_0.PW = txtPW.Text;
+            ptBase.accountFunc.scAccountData.ID = txtID.Text;
+            ptBase.accountFunc.scAccountData.PW = txtPW.Text;
             string hint = "";
             if (!ptBase.WebLoginMain(txtID.Text, txtPW.Text, ref hint))
             {
@@ -133,15 +133,15 @@ namespace IntelligentPlanning
                 CurrentExpect = expect,
                 RXWZ = txtRXWZ.Text.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(t => Convert.ToInt32(t) - 1).ToList()
             };
-            plan.Dictionary_0[play] = new Dictionary<string, string> { { "1", txtNumber.Text } };
+            plan.PlayNumberDic[play] = new Dictionary<string, string> { { "1", txtNumber.Text } };
             plan.TimesDic["1"] = Convert.ToInt32(txtTimes.Text);
             string hint = "";
             ptBase.BetsMain(plan, ref hint);
             ShowHint(ptBase.GetReturnString(hint));
-            if (ptBase.bool_0)
+            if (ptBase.IsBreakConnect)
             {
                 ptBase.AgainLoginMain(type, hint);
-                ptBase.bool_0 = false;
+                ptBase.IsBreakConnect = false;
             }
             ShowBalance();
         }
@@ -165,15 +165,15 @@ namespace IntelligentPlanning
         public static void CreatePT()
         {
             configurationStatus = new ConfigurationStatus();
-            AccountFunc accountFunc = new AccountFunc { configurationStatus_0 = configurationStatus };
-            accountFunc.scaccountData_0 = new ConfigurationStatus.SCAccountData
+            AccountFunc accountFunc = new AccountFunc { configurationStatus = configurationStatus };
+            accountFunc.scAccountData = new ConfigurationStatus.SCAccountData
             {
                 PTID = "DDYL",
                 Configuration = JsonConvert.DeserializeObject<ConfigurationStatus.PTConfiguration>(
                     File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "DDYL.json")))
             };
             ptBase = new DDYL { accountFunc = accountFunc, PTID = "DDYL" };
-            accountFunc.ptbase_0 = ptBase;
+            accountFunc.ptBase = ptBase;
         }
     }
 

@@ -20,7 +20,7 @@ namespace IntelligentPlanning
         /// <summary>下一期期号</summary>
         public string Expect = "";
         /// <summary>掉线,需要重新登录</summary>
-        public bool bool_0;
+        public bool IsBreakConnect;
         public string Prize = "";
         public string Rebate = "";
         public Dictionary<string, string> PrizeStorage = new Dictionary<string, string>();
@@ -87,7 +87,7 @@ namespace IntelligentPlanning
         {
             string hint = "";
             LogFunction.WriteLog("重新登录:" + pHtml);
-            return WebLoginMain(accountFunc.scaccountData_0.ID, accountFunc.scaccountData_0.PW, ref hint);
+            return WebLoginMain(accountFunc.scAccountData.ID, accountFunc.scAccountData.PW, ref hint);
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace IntelligentPlanning
         /// </summary>
         public virtual string GetPrize(ConfigurationStatus.LotteryType pType, string playName)
         {
-            if (accountFunc.configurationStatus_0.Lottery.Group != ConfigurationStatus.LotteryGroup.GPSSC)
+            if (accountFunc.configurationStatus.Lottery.Group != ConfigurationStatus.LotteryGroup.GPSSC)
             {
                 return Prize;
             }

@@ -12,8 +12,8 @@ namespace IntelligentPlanning.Tests
         public void LoginThenBalanceNeedsTheToken()
         {
             var pt = StandIn.Login(LotteryType.ETHL1FC);
-            pt.GetAccountsMem(LotteryType.ETHL1FC, pt.accountFunc.scaccountData_0);
-            Assert.Equal(StandIn.Balance(), pt.accountFunc.scaccountData_0.BankBalance);
+            pt.GetAccountsMem(LotteryType.ETHL1FC, pt.accountFunc.scAccountData);
+            Assert.Equal(StandIn.Balance(), pt.accountFunc.scAccountData.BankBalance);
             Assert.True(Platform.Tokens.ContainsKey(HttpHelper.BetsToken));
         }
 
@@ -119,11 +119,11 @@ namespace IntelligentPlanning.Tests
             Assert.Equal("期号错误或已封单", pt.GetReturnString(hint));
             Assert.False(pt.BetsMain(StandIn.Plan(LotteryType.ETHL1FC, "定位胆万位", "13", 2, 100000), ref hint));
             Assert.Equal("余额不足", pt.GetReturnString(hint));
-            Assert.False(pt.bool_0);
+            Assert.False(pt.IsBreakConnect);
 
             Platform.Tokens.Clear();
             Assert.False(pt.BetsMain(StandIn.Plan(LotteryType.ETHL1FC, "定位胆万位", "13"), ref hint));
-            Assert.True(pt.bool_0);
+            Assert.True(pt.IsBreakConnect);
         }
 
         [Fact]

@@ -43,8 +43,8 @@ namespace IntelligentPlanning.Tests
         {
             var pt = Join(pType, pLine);
             string hint = "";
-            pt.accountFunc.scaccountData_0.ID = pID;
-            pt.accountFunc.scaccountData_0.PW = "pass123";
+            pt.accountFunc.scAccountData.ID = pID;
+            pt.accountFunc.scAccountData.PW = "pass123";
             if (!pt.WebLoginMain(pID, "pass123", ref hint)) throw new Exception(hint);
             return pt;
         }
@@ -52,7 +52,7 @@ namespace IntelligentPlanning.Tests
         public static SCPlan Plan(LotteryType pType, string pPlay, string pNumbers, double pMoney = 2, int pTimes = 1)
         {
             var plan = new SCPlan { Type = pType, Play = pPlay, Money = pMoney, CurrentExpect = Platform.NextExpect };
-            plan.Dictionary_0[pPlay] = new Dictionary<string, string> { { "1", pNumbers } };
+            plan.PlayNumberDic[pPlay] = new Dictionary<string, string> { { "1", pNumbers } };
             plan.TimesDic["1"] = pTimes;
             return plan;
         }
