@@ -21,7 +21,7 @@ namespace IntelligentPlanning
         public static bool DoCgLogin(string pLoginUrl, bool pWriteLog)
         {
             string html = "";
-            HttpHelper.GetResponse6(ref html, pLoginUrl, "GET", string.Empty, "", 10000);
+            HttpHelper.GetResponseNoToken(ref html, pLoginUrl, "GET", string.Empty, "", 10000);
             if (pWriteLog) LogFunction.WriteLog("CG登录:" + html);
             if (!html.Contains("\"token\"")) return false;
             var login = JObject.Parse(html);
@@ -34,7 +34,7 @@ namespace IntelligentPlanning
         {
             string html = "";
             var data = JsonConvert.SerializeObject(new { query = pQuery, variables = pVariables });
-            HttpHelper.GetResponse1(ref html, Api + "?token=" + Token, "POST", data, "", 10000, pAddToken: false);
+            HttpHelper.SendRequest(ref html, Api + "?token=" + Token, "POST", data, "", 10000, pAddToken: false);
             return html;
         }
 

@@ -37,7 +37,7 @@ namespace IntelligentPlanning
         /// 输入框:提示、标题、图片(验证码,base64)和输入框,返回输入的内容
         /// </summary>
         /// <param name="pPassword">输入内容显示为*</param>
-        public static string ShowInputBoxString2(string pPrompt, string pDefault, string pTitle, bool pPassword = false, string pImageBase64 = "")
+        public static string ShowInputBoxString(string pPrompt, string pDefault, string pTitle, bool pPassword = false, string pImageBase64 = "")
         {
             using (Form form = new Form())
             {
@@ -61,7 +61,7 @@ namespace IntelligentPlanning
             }
         }
 
-        public static string GetPTLotteryName1(ConfigurationStatus.LotteryType pType)
+        public static string GetPTLotteryName(ConfigurationStatus.LotteryType pType)
         {
             return ConfigurationStatus.GetLottery(pType).Name;
         }
@@ -79,19 +79,19 @@ namespace IntelligentPlanning
         }
 
         /// <summary>组选玩法</summary>
-        public static bool IsOtherType(string playName)
+        public static bool IsGroupType(string playName)
         {
             return playName.Contains("组三") || playName.Contains("组六") || playName.Contains("组选");
         }
 
         /// <summary>PK10复式玩法(不是定位胆、猜冠军)</summary>
-        public static bool IsOtherType2(string playName)
+        public static bool IsCompoundType(string playName)
         {
             return playName.Contains("复式");
         }
 
         /// <summary>第三名…第十名的名次</summary>
-        public static int GetNumByPlayName2(string playName)
+        public static int GetNumByPlayName(string playName)
         {
             string[] names = { "三", "四", "五", "六", "七", "八", "九", "十" };
             for (int i = 0; i < names.Length; i++)

@@ -102,7 +102,7 @@ namespace IntelligentPlanning
             string url = GetQuitPTLine();
             string refer = GetIndexLine();
             string html = "";
-            HttpHelper.GetResponse6(ref html, url, "GET", string.Empty, refer, 10000);
+            HttpHelper.GetResponseNoToken(ref html, url, "GET", string.Empty, refer, 10000);
         }
 
         public override bool CheckReturn(string pResponseText, bool pIsChange)
@@ -147,7 +147,7 @@ namespace IntelligentPlanning
 
         public override string GetPTLotteryName(ConfigurationStatus.LotteryType pType)
         {
-            return CommonMethod.GetPTLotteryName1(pType);
+            return CommonMethod.GetPTLotteryName(pType);
         }
 
         public override string GetPrize(ConfigurationStatus.LotteryType pType, string playName)
@@ -510,7 +510,7 @@ namespace IntelligentPlanning
         public override bool WebLoginMain(string pID, string pW, ref string pHint)
         {
             this.IsLoginVR = false;
-            if (!LoginWeb1())
+            if (!LoginWebAuth())
                 return false;
 
             if (!InputWeb(pID, pW, ref pHint))
@@ -524,7 +524,7 @@ namespace IntelligentPlanning
                     gameCode = GetCgGameId(accountFunc.configurationStatus.Lottery.Type),
                     gameType = "68"
                 };
-                HttpHelper.GetResponse1(ref html, GetLine() + "/api/ExternalGame/CreateOrLogin", "POST", JsonConvert.SerializeObject(cgLoginRequest), GetLine(), 10000);
+                HttpHelper.SendRequest(ref html, GetLine() + "/api/ExternalGame/CreateOrLogin", "POST", JsonConvert.SerializeObject(cgLoginRequest), GetLine(), 10000);
                 var cgLoginResponse = JsonConvert.DeserializeObject<DdCgLoginResponse>(html);
                 if (cgLoginResponse.Success)
                 {
@@ -539,12 +539,12 @@ namespace IntelligentPlanning
             return true;
         }
 
-        public bool LoginWeb1()
+        public bool LoginWebAuth()
         {
             string reurl = "";
             string url = GetLine() + "/auth?url=%2F";
             string html = "";
-            HttpHelper.GetResponse6(ref html, url, "GET", string.Empty, reurl, 10000);
+            HttpHelper.GetResponseNoToken(ref html, url, "GET", string.Empty, reurl, 10000);
             HttpHelper.ConvertCookie(url, GetHostLine());
             return true;
         }
@@ -591,7 +591,7 @@ namespace IntelligentPlanning
                 var authCode = CommonMethod.MD5($"{pID.ToLower()}{pW}{key}");
                 var formData = JsonConvert.SerializeObject(new { LoginId = pID, Password = pW, AuthCode = authCode });
 
-                HttpHelper.GetResponse1(ref html, url, "POST", formData, refererUrl, 10000,pID:pID);
+                HttpHelper.SendRequest(ref html, url, "POST", formData, refererUrl, 10000,pID:pID);
                 var loginResult = JsonConvert.DeserializeObject<DdLoginResult>(html);
                 if (loginResult == null || !html.Contains("\"Result\""))
                 {
@@ -608,9 +608,9 @@ namespace IntelligentPlanning
                     var question = loginResult.AuthQuestions[0].AuthQuestionStr;
                     var questionType = loginResult.AuthQuestions[0].AuthQuestion;
 
-                    string answer = CommonMethod.ShowInputBoxString2(question, "", "异地校验:上次登录IP地址 (" + ip + ") 登录时间 (" + date + ") 与当前IP地址(" + currentIp + ")不相同");
+                    string answer = CommonMethod.ShowInputBoxString(question, "", "异地校验:上次登录IP地址 (" + ip + ") 登录时间 (" + date + ") 与当前IP地址(" + currentIp + ")不相同");
                     AuthRequest authRequest = new AuthRequest(loginResult.AuthToken, answer, questionType);
-                    HttpHelper.GetResponse1(ref html, GetVerifyQuestion(), "POST", JsonConvert.SerializeObject(authRequest), GetVerifyQuestion(),pID:pID);
+                    HttpHelper.SendRequest(ref html, GetVerifyQuestion(), "POST", JsonConvert.SerializeObject(authRequest), GetVerifyQuestion(),pID:pID);
                     loginResult = JsonConvert.DeserializeObject<DdLoginResult>(html);
 
                     var verificationErrorResult = JsonConvert.DeserializeObject<ValidationErrorResponse>(html);
@@ -626,12 +626,12 @@ namespace IntelligentPlanning
                 if (loginResult.Result == 20)
                 {
                     var verificationCodeUrl = GetLine()+"/api/GraphicsCaptcha/Create";
-                    HttpHelper.GetResponse1(ref html, verificationCodeUrl, "POST", string.Empty, refererUrl, 10000,pID:pID);
+                    HttpHelper.SendRequest(ref html, verificationCodeUrl, "POST", string.Empty, refererUrl, 10000,pID:pID);
 
                     //验证码存储的令牌
                     var captchaData = JsonConvert.DeserializeObject<DdCaptchaData>(html);
 
-                    var verificationCode = CommonMethod.ShowInputBoxString2("请输入验证码", "", "", false, captchaData.ImageBase64Str.Replace("data:image/png;base64,", string.Empty));
+                    var verificationCode = CommonMethod.ShowInputBoxString("请输入验证码", "", "", false, captchaData.ImageBase64Str.Replace("data:image/png;base64,", string.Empty));
                     DdLoginInput loginInput = new DdLoginInput
                     {
                         LoginId = pID,
@@ -643,7 +643,7 @@ namespace IntelligentPlanning
                             Code = verificationCode
                         }
                     };
-                    HttpHelper.GetResponse1(ref html, url, "POST", JsonConvert.SerializeObject(loginInput), refererUrl, 10000,pID:pID);
+                    HttpHelper.SendRequest(ref html, url, "POST", JsonConvert.SerializeObject(loginInput), refererUrl, 10000,pID:pID);
 
                     loginResult = JsonConvert.DeserializeObject<DdLoginResult>(html);
                 }
@@ -652,13 +652,13 @@ namespace IntelligentPlanning
                 // 判断是否需要google验证
                 if (loginResult.Result == 8 && accountFunc.PTList_NeedGoogleAuth.Contains(AppInfo.Biaoshi))
                 {
-                    var text = CommonMethod.ShowInputBoxString2("请输入谷歌验证码", "", "");
+                    var text = CommonMethod.ShowInputBoxString("请输入谷歌验证码", "", "");
                     var loginAuth = new
                     {
                         AuthToken = loginResult.AuthToken,
                         GooglePassword = text
                     };
-                    var googleStat = HttpHelper.GetResponse1(ref html, GetLine() + "/api/Token/GoogleAuth", "POST", JsonConvert.SerializeObject(loginAuth),
+                    var googleStat = HttpHelper.SendRequest(ref html, GetLine() + "/api/Token/GoogleAuth", "POST", JsonConvert.SerializeObject(loginAuth),
                         refererUrl, 10000, pID: pID);
                     var googleLoginResult = JsonConvert.DeserializeObject<DdLoginResult>(html);
                     if (googleStat == HttpStatusCode.OK && googleLoginResult.Result == 0)
@@ -719,7 +719,7 @@ namespace IntelligentPlanning
             {
                 string url = $"{GetLine()}/api/Token/Refresh";
                 string html = string.Empty;
-                HttpHelper.GetResponse1(ref html, url, "GET", string.Empty,GetIndexLine());
+                HttpHelper.SendRequest(ref html, url, "GET", string.Empty,GetIndexLine());
                 if (html.Contains("\"access_token\":\""))
                 {
                     HttpHelper.BetsTokenKey = "Authorization";
@@ -814,7 +814,7 @@ namespace IntelligentPlanning
                                 var formData = new
                                 {
                                     BetTypeCode = GetPlayMethodID(plan.Type, plan.Play),
-                                    Number = GetNumberList1(numberList, plan.Play),
+                                    Number = GetNumberList(numberList, plan.Play),
                                     IsCompressed = false,
                                     Position = rx,
                                     Unit = plan.Money,
@@ -839,7 +839,7 @@ namespace IntelligentPlanning
                 }
 
 
-                HttpHelper.GetResponse1(ref html, VerPTLine(), "POST", "", GetLotteryLine(rebateType, true), accountFunc.requestTimeout);
+                HttpHelper.SendRequest(ref html, VerPTLine(), "POST", "", GetLotteryLine(rebateType, true), accountFunc.requestTimeout);
 
                 var AppUserId = CommonMethod.GetMidString(html, "uid\":\"", "\"");
 
@@ -854,7 +854,7 @@ namespace IntelligentPlanning
                     Bets = formData1
                 };
 
-                HttpHelper.GetResponse1(ref html, betsUrl, "POST", JsonConvert.SerializeObject(betData), betsUrl, accountFunc.betsTimeout, "UTF-8", true, "", true); 
+                HttpHelper.SendRequest(ref html, betsUrl, "POST", JsonConvert.SerializeObject(betData), betsUrl, accountFunc.betsTimeout, "UTF-8", true, "", true); 
 
                 var flag = CheckReturn(html, true);
                 pHint = GetReturn(html);
@@ -879,7 +879,7 @@ namespace IntelligentPlanning
             return BetsMain(planList, ref pHint);
         }
 
-        public override string GetNumberList1(List<string> pNumberList, string playName,
+        public override string GetNumberList(List<string> pNumberList, string playName,
             List<int> pRXWZ = null)
         {
             string numberList = "";
@@ -931,7 +931,7 @@ namespace IntelligentPlanning
                                 {
                                     if (!playName.Contains("定位胆")) //复式
                                     {
-                                        numberList = CommonMethod.IsRXWZType(playName) ? (CommonMethod.ConvertListStringToString(pNumberList, ",")) : (!CommonMethod.IsOtherType(playName) ? (CommonMethod.ConvertListStringToString(pNumberList, ",")) : (!playName.Contains("复式") ? (CommonMethod.ConvertListStringToString(pNumberList, ",")) : (CommonMethod.ConvertListStringToString(pNumberList))));
+                                        numberList = CommonMethod.IsRXWZType(playName) ? (CommonMethod.ConvertListStringToString(pNumberList, ",")) : (!CommonMethod.IsGroupType(playName) ? (CommonMethod.ConvertListStringToString(pNumberList, ",")) : (!playName.Contains("复式") ? (CommonMethod.ConvertListStringToString(pNumberList, ",")) : (CommonMethod.ConvertListStringToString(pNumberList))));
                                     }
                                     else
                                     {
@@ -979,7 +979,7 @@ namespace IntelligentPlanning
                 {
                     numberList = (CommonMethod.ConvertListStringToString(pNumberList, ",")).Replace("*", "");
                 }
-                else if (CommonMethod.IsOtherType2(playName))
+                else if (CommonMethod.IsCompoundType(playName))
                 {
                     numberList = (CommonMethod.ConvertListStringToString(pNumberList, ","));
                 }
@@ -988,7 +988,7 @@ namespace IntelligentPlanning
                     int num = -1;
                     if (playName.Contains("冠军")) num = 0;
                     else if (playName.Contains("亚军")) num = 1;
-                    else num = CommonMethod.GetNumByPlayName2(playName) - 1;
+                    else num = CommonMethod.GetNumByPlayName(playName) - 1;
 
                     List<string> list2 = new List<string>();
                     var length = playName == "猜冠军猜冠军" ? 1 : 10;
@@ -1055,7 +1055,7 @@ namespace IntelligentPlanning
                     int num = -1;
                     if (playName.Contains("冠军")) num = 0;
                     else if (playName.Contains("亚军")) num = 1;
-                    else num = CommonMethod.GetNumByPlayName2(playName) - 1;
+                    else num = CommonMethod.GetNumByPlayName(playName) - 1;
 
                     List<string> list2 = new List<string>();
                     var length = playName == "猜冠军猜冠军" ? 1 : 6;

@@ -21,13 +21,13 @@ namespace IntelligentPlanning
 
         public static HttpStatusCode GetResponse(ref string pHtml, string pUrl, string pMethod, string pData, string pReferer, int pTimeout)
         {
-            return GetResponse1(ref pHtml, pUrl, pMethod, pData, pReferer, pTimeout, pIsJson: false);
+            return SendRequest(ref pHtml, pUrl, pMethod, pData, pReferer, pTimeout, pIsJson: false);
         }
 
         /// <summary>不带令牌头的请求</summary>
-        public static HttpStatusCode GetResponse6(ref string pHtml, string pUrl, string pMethod, string pData, string pReferer, int pTimeout)
+        public static HttpStatusCode GetResponseNoToken(ref string pHtml, string pUrl, string pMethod, string pData, string pReferer, int pTimeout)
         {
-            return GetResponse1(ref pHtml, pUrl, pMethod, pData, pReferer, pTimeout, pAddToken: false);
+            return SendRequest(ref pHtml, pUrl, pMethod, pData, pReferer, pTimeout, pAddToken: false);
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace IntelligentPlanning
         /// <param name="pAccept">Accept头,空为不设</param>
         /// <param name="pAddToken">带上令牌头</param>
         /// <param name="pID">账号,写入错误日志</param>
-        public static HttpStatusCode GetResponse1(ref string pHtml, string pUrl, string pMethod, string pData, string pReferer, int pTimeout = 10000,
+        public static HttpStatusCode SendRequest(ref string pHtml, string pUrl, string pMethod, string pData, string pReferer, int pTimeout = 10000,
             string pCharset = "UTF-8", bool pIsJson = true, string pAccept = "", bool pAddToken = true, string pID = "")
         {
             pHtml = "";

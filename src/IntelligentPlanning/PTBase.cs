@@ -49,7 +49,7 @@ namespace IntelligentPlanning
         public abstract bool VRWebLoginMain(ConfigurationStatus.LotteryType pType);
         public abstract bool BetsMain(List<ConfigurationStatus.SCPlan> planList, ref string pHint);
         public abstract bool BetsMain(ConfigurationStatus.SCPlan plan, ref string pHint);
-        public abstract string GetNumberList1(List<string> pNumberList, string playName, List<int> pRXWZ = null);
+        public abstract string GetNumberList(List<string> pNumberList, string playName, List<int> pRXWZ = null);
         public abstract string GetRXWZString(List<int> pRXWZ);
         public abstract string GetPlayMethodID(ConfigurationStatus.LotteryType pType, string playName);
         public abstract string GetBetsLotteryID(ConfigurationStatus.LotteryType pType);
@@ -79,7 +79,7 @@ namespace IntelligentPlanning
         /// <summary>彩种名称含VR的在VR平台投注</summary>
         public bool CheckLotteryIsVR(ConfigurationStatus.LotteryType pType)
         {
-            return CommonMethod.GetPTLotteryName1(pType).Contains("VR");
+            return CommonMethod.GetPTLotteryName(pType).Contains("VR");
         }
 
         /// <summary>掉线后用保存的账号密码重新登录</summary>

@@ -18,7 +18,7 @@ namespace IntelligentPlanning.Tests
 
         private static string Numbers(LotteryType pType, string playName, string numbers)
         {
-            return Join(pType).GetNumberList1(new SCPlan().GetPTNumberList(numbers), playName);
+            return Join(pType).GetNumberList(new SCPlan().GetPTNumberList(numbers), playName);
         }
 
         [Fact]
