@@ -162,7 +162,7 @@ namespace IntelligentPlanning
             string floorOdds = string.Empty;
             try
             {
-                if (accountFunc.configurationStatus.Lottery.Group == ConfigurationStatus.LotteryGroup.UpDown == false)
+                if (accountFunc.configurationStatus.Lottery.Group != ConfigurationStatus.LotteryGroup.UpDown)
                 {
                     if (this.PrizeStorage.TryGetValue(key, out string price))
                     {
@@ -179,8 +179,7 @@ namespace IntelligentPlanning
                 var url = $"{GetLine()}/api/Bet/UserGameInfo/{GetBetsLotteryID(pType)}";
                 var refer = GetIndexLine();
                 var html = "";
-                var formdata = "";
-                HttpHelper.GetResponse(ref html, url, "POST", formdata, refer, 10000);
+                HttpHelper.GetResponse(ref html, url, "POST", string.Empty, refer, 10000);
                 if (html != "")
                 {
                     var htmlJson = JObject.Parse(html);
@@ -199,8 +198,7 @@ namespace IntelligentPlanning
                         floorOdds = accountFunc.scAccountData.Configuration.MaxRebateDic[accountFunc.ptBase.PTID];
                     }
 
-                    string lt = GetBetsLotteryID(pType);
-                    string gameInfoUrl = $"{GetLine()}/api/Bet/GameInfo/{lt}";
+                    string gameInfoUrl = $"{GetLine()}/api/Bet/GameInfo/{GetBetsLotteryID(pType)}";
                     string refUrl = GetLotteryLine(pType);
                     HttpHelper.GetResponse(ref html, gameInfoUrl, "GET", string.Empty, refUrl, 10000);
                     if (html == "" || CheckBreakConnect(html))
@@ -368,23 +366,19 @@ namespace IntelligentPlanning
                                         case "牛五":
                                         case "牛七":
                                         case "牛九":
-                                            var bonus1 = decimal.Parse(prize) / 63.75m / 2;
-                                            prizeMix = bonus1.ToString();
+                                            prizeMix = (decimal.Parse(prize) / 63.75m / 2).ToString();
                                             break;
                                         case "牛二":
                                         case "牛四":
                                         case "牛六":
                                         case "牛八":
-                                            var bonus2 = decimal.Parse(prize) / 65.05m / 2;
-                                            prizeMix = bonus2.ToString();
+                                            prizeMix = (decimal.Parse(prize) / 65.05m / 2).ToString();
                                             break;
                                         case "牛牛":
-                                            var bonus3 = decimal.Parse(prize) / 64.56m / 2;
-                                            prizeMix = bonus3.ToString();
+                                            prizeMix = (decimal.Parse(prize) / 64.56m / 2).ToString();
                                             break;
                                         case "没牛":
-                                            var bonus4 = decimal.Parse(prize) / 356.49m / 2;
-                                            prizeMix = bonus4.ToString();
+                                            prizeMix = (decimal.Parse(prize) / 356.49m / 2).ToString();
                                             break;
                                         default:
                                             break;
@@ -394,28 +388,22 @@ namespace IntelligentPlanning
                                     switch (key)
                                     {
                                         case "牛大":
-                                            var bonu1 = decimal.Parse(prize)/322.16m/2;
-                                            prizeMix = bonu1.ToString();
+                                            prizeMix = (decimal.Parse(prize)/322.16m/2).ToString();
                                             break;
                                         case "牛小":
-                                            var bonus2 = decimal.Parse(prize)/321.35m/2;
-                                            prizeMix = bonus2.ToString();
+                                            prizeMix = (decimal.Parse(prize)/321.35m/2).ToString();
                                             break;
                                         case "牛单":
-                                            var bonus3 = decimal.Parse(prize)/318.75m/2;
-                                            prizeMix = bonus3.ToString();
+                                            prizeMix = (decimal.Parse(prize)/318.75m/2).ToString();
                                             break;
                                         case "牛双":
-                                            var bonus4 = decimal.Parse(prize)/324.76m/2;
-                                            prizeMix = bonus4.ToString();
+                                            prizeMix = (decimal.Parse(prize)/324.76m/2).ToString();
                                             break;
                                         case "牛质":
-                                            var bonus5 = decimal.Parse(prize)/320.05m/2;
-                                            prizeMix = bonus5.ToString();
+                                            prizeMix = (decimal.Parse(prize)/320.05m/2).ToString();
                                             break;
                                         case "牛合":
-                                            var bonus6 = decimal.Parse(prize)/323.46m/2;
-                                            prizeMix = bonus6.ToString();
+                                            prizeMix = (decimal.Parse(prize)/323.46m/2).ToString();
                                             break;
                                         default:
                                             break;
@@ -425,36 +413,28 @@ namespace IntelligentPlanning
                                     switch (key)
                                     {
                                         case "五条":
-                                            var bonus1 = decimal.Parse(prize)/0.10m/2;
-                                            prizeMix = bonus1.ToString();
+                                            prizeMix = (decimal.Parse(prize)/0.10m/2).ToString();
                                             break;
                                         case "炸弹":
-                                            var bonus2 =decimal.Parse(prize)/4.50m/2;
-                                            prizeMix = bonus2.ToString();
+                                            prizeMix = (decimal.Parse(prize)/4.50m/2).ToString();
                                             break;
                                         case "葫芦":
-                                            var bonus3 =decimal.Parse(prize)/9.00m/2;
-                                            prizeMix = bonus3.ToString();
+                                            prizeMix = (decimal.Parse(prize)/9.00m/2).ToString();
                                             break;
                                         case "顺子":
-                                            var bonus4 =decimal.Parse(prize)/12.00m/2;
-                                            prizeMix = bonus4.ToString();
+                                            prizeMix = (decimal.Parse(prize)/12.00m/2).ToString();
                                             break;
                                         case "三条":
-                                            var bonus5 =decimal.Parse(prize)/72.0m/2;
-                                            prizeMix = bonus5.ToString();
+                                            prizeMix = (decimal.Parse(prize)/72.0m/2).ToString();
                                             break;
                                         case "两对":
-                                            var bonus6 =decimal.Parse(prize)/108.00m/2;
-                                            prizeMix = bonus6.ToString();
+                                            prizeMix = (decimal.Parse(prize)/108.00m/2).ToString();
                                             break;
                                         case "单对":
-                                            var bonus7 =decimal.Parse(prize)/504.00m/2;
-                                            prizeMix = bonus7.ToString();
+                                            prizeMix = (decimal.Parse(prize)/504.00m/2).ToString();
                                             break;
                                         case "散号":
-                                            var bonus8 =decimal.Parse(prize)/290.40m/2;
-                                            prizeMix = bonus8.ToString();
+                                            prizeMix = (decimal.Parse(prize)/290.40m/2).ToString();
                                             break;
                                         default:
                                             break;
@@ -497,10 +477,8 @@ namespace IntelligentPlanning
                 var url = GetAccountsMemLine(pType);
                 var refer = GetIndexLine();
                 var html = "";
-                var formdata = "";
-                HttpHelper.GetResponse(ref html, url, "POST", formdata, refer, 10000);
-                string balance = html;
-                accountFunc.scAccountData.BankBalance = Convert.ToDouble(balance);
+                HttpHelper.GetResponse(ref html, url, "POST", string.Empty, refer, 10000);
+                accountFunc.scAccountData.BankBalance = Convert.ToDouble(html);
             }
             catch
             {
@@ -784,7 +762,7 @@ namespace IntelligentPlanning
             {
                 return CgHelper.Bet(GetBetsLotteryID(accountFunc.configurationStatus.Lottery.Type), Prize, planList, ref pHint);
             }
-            var formData1 = new List<object>();
+            var bets = new List<object>();
             try
             {
                 var firstPlan = planList[0];
@@ -818,11 +796,11 @@ namespace IntelligentPlanning
                                     IsCompressed = false,
                                     Position = rx,
                                     Unit = plan.Money,
-                                    Multiple = Convert.ToInt32(plan.AutoTimes(numberKey)),
+                                    Multiple = plan.AutoTimes(numberKey),
                                     ReturnRate = 0
                                 };
 
-                                formData1.Add(formData);
+                                bets.Add(formData);
                             }
                         }
                     }
@@ -832,7 +810,7 @@ namespace IntelligentPlanning
                     expect = plan.CurrentExpect;
                 }
 
-                if (formData1.Count == 0)
+                if (bets.Count == 0)
                 {
                     pHint = "投注成功";
                     return true;
@@ -841,7 +819,7 @@ namespace IntelligentPlanning
 
                 HttpHelper.SendRequest(ref html, VerPTLine(), "POST", "", GetLotteryLine(rebateType, true), accountFunc.requestTimeout);
 
-                var AppUserId = CommonMethod.GetMidString(html, "uid\":\"", "\"");
+                var appUserId = CommonMethod.GetMidString(html, "uid\":\"", "\"");
 
                 var betData = new
                 {
@@ -849,9 +827,9 @@ namespace IntelligentPlanning
                     SerialNumber = expect,
                     IsLoginByWeChat = false,
                     Guid = Guid.NewGuid().ToString(),
-                    BetGuid = AppUserId,
+                    BetGuid = appUserId,
                     BetMode = "0",
-                    Bets = formData1
+                    Bets = bets
                 };
 
                 HttpHelper.SendRequest(ref html, betsUrl, "POST", JsonConvert.SerializeObject(betData), betsUrl, accountFunc.betsTimeout, "UTF-8", true, "", true); 
@@ -867,7 +845,7 @@ namespace IntelligentPlanning
             }
             catch (Exception ex)
             {
-                WebLogAgent.Error("投注报错:" + JsonConvert.SerializeObject(formData1) + " " + ex.StackTrace);
+                WebLogAgent.Error("投注报错:" + JsonConvert.SerializeObject(bets) + " " + ex.StackTrace);
                 LogFunction.WriteLog(ex.ToString());
                 return false;
             }
