@@ -33,8 +33,8 @@ namespace Utility
         // 重試相關的常量
         private static readonly int retryInterval = 3000; // 3秒
         /// <summary>
-        /// Used only by the OnError reconnect loop; the two message workers declare their own local
-        /// limit of 100 that hides this field.
+        /// Used only by the OnError reconnect loop; the two message workers have their own limit of
+        /// 100 attempts.
         /// </summary>
         private static readonly int maxRetries = 20; // 最大重試次數
         /// <summary>
@@ -702,9 +702,9 @@ namespace Utility
                     {
                         // Up to 100 checks 500 ms apart, about 50 seconds in all. The branch where
                         // the draw is already known and a failed lookup both count an attempt.
-                        int maxRetries = 100;
+                        int maxAttempts = 100;
                         int attempt = 0;
-                        while (attempt < maxRetries)
+                        while (attempt < maxAttempts)
                         {
                             try
                             {
@@ -749,15 +749,15 @@ namespace Utility
                 }
                 
                 //寫入期號快取
-                BackgroundWorker backgroundWorkerSetToken = new BackgroundWorker();
+                BackgroundWorker backgroundWorkerSaveExpect = new BackgroundWorker();
                 // Runs after every frame that passed the type filter, whether or not the selected
                 // game matched. It saves the next draws of all games seen so far as one JSON
                 // object mapping game key to draw number.
-                backgroundWorkerSetToken.DoWork += (obj, args) =>
+                backgroundWorkerSaveExpect.DoWork += (obj, args) =>
                 {
-                    int maxRetries = 100;
+                    int maxAttempts = 100;
                     int attempt = 0;
-                    while (attempt < maxRetries)
+                    while (attempt < maxAttempts)
                     {
                         try
                         {
@@ -779,7 +779,7 @@ namespace Utility
                         }
                     }
                 };
-                backgroundWorkerSetToken.RunWorkerAsync();
+                backgroundWorkerSaveExpect.RunWorkerAsync();
                 
             };
 
