@@ -47,13 +47,13 @@ namespace Utility
         public static string Decoder(string str)
         {
             var bytes = hexStrToByteArray(str);
-            MemoryStream cimputStr = new MemoryStream(bytes);
-            MemoryStream dsstr = new MemoryStream();
+            MemoryStream inStream = new MemoryStream(bytes);
+            MemoryStream outStream = new MemoryStream();
             
             byte[] properties = new byte[5];
             // The first 5 bytes must be the coder properties written by Encoder. Shorter input
             // throws before anything is decoded.
-            if (cimputStr.Read(properties, 0, 5) != 5)
+            if (inStream.Read(properties, 0, 5) != 5)
                 throw (new Exception("input .lzma is too short"));
             lock (_decoder)
             {
@@ -62,22 +62,22 @@ namespace Utility
                 long outSize = 0;
                 for (int i = 0; i < 8; i++)
                 {
-                    int v = cimputStr.ReadByte();
+                    int v = inStream.ReadByte();
                     if (v < 0)
                         throw (new Exception("Can't Read 1"));
                     // Byte i is shifted left by 8*i, so bytes 03 00 00 00 00 00 00 00 give an output
                     // size of 3.
-                    outSize |= ((long)(byte)v) << (8 * i);
+                    outSize |= ((long)v) << (8 * i);
                 }
 
                 // Everything after the 13-byte header is treated as compressed data.
-                long compressedSize = cimputStr.Length - cimputStr.Position;
+                long compressedSize = inStream.Length - inStream.Position;
 
                 // 解压缩
-                _decoder.Code(cimputStr, dsstr, compressedSize, outSize, null);
+                _decoder.Code(inStream, outStream, compressedSize, outSize, null);
             }
-            str = System.Text.Encoding.UTF8.GetString(dsstr.ToArray());
-            dsstr.Close();
+            str = System.Text.Encoding.UTF8.GetString(outStream.ToArray());
+            outStream.Close();
   
             return str;
         }
