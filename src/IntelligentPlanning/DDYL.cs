@@ -768,7 +768,7 @@ namespace IntelligentPlanning
                 var firstPlan = planList[0];
                 var betsUrl = GetBetsLine(firstPlan.Type);
                 var html = "";
-                ConfigurationStatus.LotteryType rebateType = ConfigurationStatus.LotteryType.A65FC;
+                ConfigurationStatus.LotteryType lotteryType = ConfigurationStatus.LotteryType.A65FC;
                 string lotteryCode = string.Empty;
                 string expect = string.Empty;
                 foreach (var plan in planList)
@@ -805,7 +805,7 @@ namespace IntelligentPlanning
                         }
                     }
 
-                    rebateType = plan.Type;
+                    lotteryType = plan.Type;
                     lotteryCode = GetBetsLotteryID(plan.Type);
                     expect = plan.CurrentExpect;
                 }
@@ -817,7 +817,7 @@ namespace IntelligentPlanning
                 }
 
 
-                HttpHelper.SendRequest(ref html, VerPTLine(), "POST", "", GetLotteryLine(rebateType, true), accountFunc.requestTimeout);
+                HttpHelper.SendRequest(ref html, VerPTLine(), "POST", "", GetLotteryLine(lotteryType, true), accountFunc.requestTimeout);
 
                 var appUserId = CommonMethod.GetMidString(html, "uid\":\"", "\"");
 
